@@ -20,7 +20,7 @@ namespace ImageConverter
 
             if(args.Length == 0) {         // no arguments, use GUI
 
-                Application.Run(new ImageConverter());
+                Application.Run(new frmImageConverter());
                 return 0;                  // success
 
             } else if (args.Length == 3) { // command line arguments
@@ -30,7 +30,7 @@ namespace ImageConverter
                 string settingsPath = args[2];
 
                 ImageConverterHeadless pl = new ImageConverterHeadless();
-                bool unable_to_process_command_line = pl.ProcessCmdLine(sourcePath, outputPath, settingsPath);
+                bool unable_to_process_command_line = !pl.ProcessCmdLine(sourcePath, outputPath, settingsPath);
 
                 if(!unable_to_process_command_line) {
                     return 0; // success

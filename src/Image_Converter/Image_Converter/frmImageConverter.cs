@@ -52,6 +52,7 @@ namespace ImageConverter
         {
             m_processing = false;
             LoadIniFile();
+            UpdateChecker.DeleteOldUpdaterFiles(new UpdaterDetails());
         }
 
         private void ProcessImage()
@@ -707,9 +708,9 @@ namespace ImageConverter
 
             using (Bitmap bitmap = new Bitmap(pictureBox.Image))
             {
-                for (Int32 y = 0; y < pictureBox.Height; ++y)
+                for (Int32 y = 0; y < bitmap.Height; ++y)
                 {
-                    for (Int32 x = 0; x < pictureBox.Width; ++x)
+                    for (Int32 x = 0; x < bitmap.Width; ++x)
                     {
                         colours.Add(bitmap.GetPixel(x, y));
                     }

@@ -41,7 +41,7 @@ namespace ImageConverter
 
                 Bitmap fileBitmap = new Bitmap(sourceFilePath);
 
-                ImageProcessor imageProcessor = new ImageProcessor(processedConversionSettings, fileBitmap);
+                ImageProcessor imageProcessor = new ImageProcessor(LoadIniFile(conversionSettingsFilePath), fileBitmap);
                 Bitmap finalBitmap = imageProcessor.ProcessImage();
                 Color[, ,] ulaColours = imageProcessor.FetchAttributeColours();
 

@@ -18,11 +18,11 @@ namespace ImageConverter
             "  8x2, 4x2         24576 to 27647    24576 to 27647 and 28672 to 31743\r\n" +
             "  8x1, 4x1         24576 to 30719    22528 to 32767 (rows 128 to 191 have 8x2 cells)\r\n" +
             "\r\n" +
-            "Display Program: the file runs from 32768 instead. It starts with DI and JP to a routine placed " +
+            "Display Program: the file is loaded and run at 32768. It starts with DI and JP to a routine placed " +
             "after the data, without padding, that copies the data to the addresses above, selects the " +
             "SPECTRA attribute mode (OUT to port $7FDF), sets the border black, then toggles the flash bits " +
             "while a key is pressed: F for single byte, P (first attribute file) and I (second) for double byte.\r\n" +
-            "Target ROM: the file runs from address 0, to be placed in a ROM cartridge. 8x1 and 4x1 double byte " +
+            "Target ROM: the file runs at address 0, to be placed in a ROM cartridge. 8x1 and 4x1 double byte " +
             "take two 16K banks, using the paging of the ZXC2, ZXC3 and ZXC4 cartridges.\r\n" +
             "\r\n" +
             "TAPE (.tap, .tzx)\r\n" +
@@ -60,7 +60,7 @@ namespace ImageConverter
             this.txtInformation.ReadOnly = true;
             this.txtInformation.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
             this.txtInformation.Size = new System.Drawing.Size(560, 380);
-            this.txtInformation.TabIndex = 0;
+            this.txtInformation.TabIndex = 1;
             // 
             // btnOK
             // 
@@ -68,7 +68,7 @@ namespace ImageConverter
             this.btnOK.Location = new System.Drawing.Point(497, 402);
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new System.Drawing.Size(75, 23);
-            this.btnOK.TabIndex = 1;
+            this.btnOK.TabIndex = 0;
             this.btnOK.Text = "&OK";
             // 
             // FileFormatInformation

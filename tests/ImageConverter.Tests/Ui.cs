@@ -49,13 +49,13 @@ namespace ImageConverter.Tests
             return (T)type.GetField(field, Private).GetValue(target);
         }
 
-        /// <summary>Once the next modal dialog shows, hands it to answer (which must close it).</summary>
-        public static void OnNextDialog(Action<Form> answer)
+        /// <summary>Once the next modal dialog (of those that the filter takes) shows, hands it to answer, which must close it.</summary>
+        public static void OnNextDialog(Action<Form> answer, Func<Form, bool> filter = null)
         {
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += delegate
             {
-                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && (filter == null || filter(f)));
                 if (dialog == null)
                 {
                     return;

@@ -108,11 +108,8 @@ int GetPrivateProfileString(const char *lpAppName, const char *lpKeyName, const 
     size_t length;
 
     valueEnd = value + strlen(value);
-    if (text != NULL && find_key(text, lpAppName, lpKeyName, &line, &lineEnd, &value, &valueEnd) == 0)
-    {
-        value = lpDefault ? lpDefault : "";
-        valueEnd = value + strlen(value);
-    }
+    if (text != NULL)
+        find_key(text, lpAppName, lpKeyName, &line, &lineEnd, &value, &valueEnd);
     length = (size_t)(valueEnd - value);
     if (nSize <= 0)
         length = 0;

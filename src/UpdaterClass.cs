@@ -232,7 +232,7 @@ namespace Utilities
                 {
                     if (entry.FileName.EndsWith(".msi", StringComparison.OrdinalIgnoreCase))
                     {
-                        string msiPath = Path.Combine(tempDir, Path.GetFileName(entry.FileName));
+                        string msiPath = Path.Combine(tempDir, entry.FileName.Replace('/', Path.DirectorySeparatorChar));
                         entry.Extract(tempDir, ExtractExistingFileAction.OverwriteSilently);
                         return msiPath;
                     }

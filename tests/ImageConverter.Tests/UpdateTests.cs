@@ -107,7 +107,7 @@ namespace ImageConverter.Tests
         public void CheckForUpdates_DownloadsAndVerifiesTheNewVersionAndStartsTheLauncher()
         {
             string package = "SPECTRA_" + Guid.NewGuid().ToString("N") + ".zip";
-            Publish("SPECTRA Image Converter", "1.1.0", package, Zip("SPECTRA Image Converter.msi"));
+            Publish("SPECTRA Image Converter", "1.1.0", package, Zip("installer/SPECTRA Image Converter.msi"));
             // The launcher goes beside the running program, which here is the test host.
             string programFolder = Path.GetDirectoryName(Application.ExecutablePath);
             string launcher = Path.Combine(programFolder, "UpdateLauncher.exe");

@@ -27,7 +27,7 @@ namespace Utilities
         }
         #endregion
 
-        private const string websiteRoot = "http://updates.example/apps/";
+        private const string websiteRoot = "https://updates.example/apps/";
 
         public static bool PerformUpdateCheck(Form parent, IUpdaterDetails updaterDetails)
         {

@@ -62,7 +62,7 @@ namespace Utilities
             _message = (string)results[1];
 
             TimeSpan elapsed = _stopwatch.Elapsed;
-            int delay = Math.Max(0, 2000 - (int)elapsed.TotalMilliseconds);
+            int delay = Math.Max(1, 2000 - (int)elapsed.TotalMilliseconds);
 
             _closeTimer = new Timer();
             _closeTimer.Interval = delay;

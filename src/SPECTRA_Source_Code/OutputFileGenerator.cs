@@ -509,7 +509,7 @@ namespace ImageConverter
             {
                 throw new Exception("Invalid left paper colour within mode 4xN DE");
             }
-            if (!this.IsBlack(paperLeft))
+            if (!this.IsBlack(paperRight))
             {
                 throw new Exception("Invalid right paper colour within mode 4xN DE");
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -111,6 +112,17 @@ namespace ImageConverter.Tests
             Assert.Equal(new byte[] { 0xF3, 0xC3, 0x04, 0x9B }, ram.Take(4));
             byte[] rom = Convert("rom.bin", "DisplayProgram=True\nTargetROM=True\n");
             Assert.Equal(new byte[] { 0xF3, 0xC3, 0x04, 0x1B }, rom.Take(4));
+        }
+
+        [Fact]
+        public void OutputFileGenerator_Refuses64ColourDoubleByte4xNCellsWithPaper()
+        {
+            ConversionSettings settings = new ConversionSettings { numberOfColours = 64, encodingSize = 2, cellWidth = 4, cellHeight = 8 };
+            Color[,,] attributeColours = new Color[24, 64, 2];
+            attributeColours[0, 1, 1] = Color.FromArgb(170, 0, 0);
+
+            Exception error = Assert.ThrowsAny<Exception>(() => new OutputFileGenerator(new Bitmap(256, 192), settings, attributeColours).GetDisplayData());
+            Assert.Equal("Invalid right paper colour within mode 4xN DE", error.Message);
         }
 
         [Fact]

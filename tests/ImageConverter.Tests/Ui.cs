@@ -77,15 +77,15 @@ namespace ImageConverter.Tests
             });
         }
 
-        /// <summary>Closes the next dialog and returns the texts it showed.</summary>
-        public static Func<string> CloseNextDialog()
+        /// <summary>Closes the next dialog (of those that the filter takes) and returns the texts it showed.</summary>
+        public static Func<string> CloseNextDialog(Func<Form, bool> filter = null)
         {
             string shown = null;
             OnNextDialog(delegate (Form dialog)
             {
                 shown = string.Join("\n", Texts(dialog));
                 dialog.Close();
-            });
+            }, filter);
             return () => shown;
         }
 

@@ -21,6 +21,7 @@ namespace ImageConverter.Tests
         private readonly HttpListener m_server = new HttpListener();
         private readonly Dictionary<string, byte[]> m_files = new Dictionary<string, byte[]>();
         private readonly string m_root;
+        private int m_delay;
 
         public UpdateTests()
         {
@@ -57,6 +58,7 @@ namespace ImageConverter.Tests
                 {
                     return;
                 }
+                Thread.Sleep(m_delay);
                 byte[] body;
                 if (m_files.TryGetValue(context.Request.Url.AbsolutePath.Substring("/apps/".Length), out body))
                 {
@@ -114,6 +116,8 @@ namespace ImageConverter.Tests
             string launcherLog = Path.Combine(programFolder, "UpdateLauncher.log");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateLauncher.exe"), launcher, true);
             UpdaterDetails details = new UpdaterDetails();
+            // A check that takes two seconds or more leaves the dialog no time to wait before it shows the result.
+            m_delay = 2100;
             string[] launched;
             try
             {
@@ -121,7 +125,13 @@ namespace ImageConverter.Tests
                 using (frmUpdateChecker check = new frmUpdateChecker(m_root, parent))
                 {
                     Ui.OnNextDialog(question => question.DialogResult = DialogResult.Yes, dialog => dialog != check);
-                    Assert.Equal(DialogResult.Yes, check.ShowDialog());
+                    // A dialog that never shows its result is closed, so that the test fails and does not hang.
+                    using (System.Windows.Forms.Timer deadline = new System.Windows.Forms.Timer { Interval = 15000 })
+                    {
+                        deadline.Tick += delegate { check.Close(); };
+                        deadline.Start();
+                        Assert.Equal(DialogResult.Yes, check.ShowDialog());
+                    }
                     UpdateChecker.LaunchInstaller(check.DownloadedInstallerPath, details);
                 }
                 for (int wait = 0; wait < 100 && !File.Exists(launcherLog); ++wait)
@@ -143,6 +153,41 @@ namespace ImageConverter.Tests
             Assert.StartsWith(Path.Combine(Path.GetTempPath(), "UpdaterTemp_"), msi);
             Assert.True(File.Exists(msi));
             Assert.Equal(package, details.LastUpdatePackage);
+        }
+
+        [Fact]
+        public void CheckForUpdates_AsksTheUpdateServerOverTls()
+        {
+            // A proxy on 127.0.0.1 is told what the check asks for: a tunnel for https, the request itself for http.
+            TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            string request = null;
+            Thread proxyThread = new Thread(delegate ()
+            {
+                using (TcpClient client = proxy.AcceptTcpClient())
+                {
+                    request = new StreamReader(client.GetStream()).ReadLine();
+                }
+            }) { IsBackground = true };
+            proxyThread.Start();
+            IWebProxy systemProxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port + "/");
+            try
+            {
+                using (frmImageConverter parent = new frmImageConverter())
+                {
+                    Func<string> shown = Ui.CloseNextDialog(dialog => !(dialog is frmUpdateChecker));
+                    UpdateChecker.PerformUpdateCheck(parent, new UpdaterDetails());
+                    Assert.Contains("Cannot contact the server", shown());
+                }
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = systemProxy;
+                proxy.Stop();
+            }
+            proxyThread.Join();
+            Assert.Equal("CONNECT updates.example:443 HTTP/1.1", request);
         }
 
         [Fact]

@@ -44,6 +44,7 @@ namespace ImageConverter
                 ImageProcessor imageProcessor = new ImageProcessor(LoadIniFile(conversionSettingsFilePath), fileBitmap);
                 Bitmap finalBitmap = imageProcessor.ProcessImage();
                 Color[, ,] ulaColours = imageProcessor.FetchAttributeColours();
+                fileBitmap.Dispose();
 
                 OutputFileGenerator outputFileGenerator = new OutputFileGenerator(finalBitmap, processedConversionSettings, ulaColours);
                 if (!IsImageFile(processedConversionSettings.fileExtension))

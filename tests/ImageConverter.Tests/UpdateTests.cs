@@ -164,9 +164,16 @@ namespace ImageConverter.Tests
             string request = null;
             Thread proxyThread = new Thread(delegate ()
             {
-                using (TcpClient client = proxy.AcceptTcpClient())
+                try
                 {
-                    request = new StreamReader(client.GetStream()).ReadLine();
+                    using (TcpClient client = proxy.AcceptTcpClient())
+                    {
+                        request = new StreamReader(client.GetStream()).ReadLine();
+                    }
+                }
+                catch (SocketException)
+                {
+                    // Stopped before the check came: request stays null.
                 }
             }) { IsBackground = true };
             proxyThread.Start();

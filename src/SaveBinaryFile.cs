@@ -76,21 +76,21 @@ namespace ImageConverter
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
-            // STEP 06/16 - Save display file data.
+            // Save display file data.
             WriteDisplayFileData();
 
-            // STEP 07/16 - Save padding between files.
+            // Save padding between files.
             if (!m_settings.displayProgram)
             {
                 ushort bytesBetweenFiles = 2048;
                 WriteBinary_Padding(bytesBetweenFiles);
             }
 
-            // STEP 08/16 - Save attribute file data.
+            // Save attribute file data.
             int linesPerRow = 8;
             WriteAttributeFileData(m_displayData.GetAttributeFile1Data(), linesPerRow);
 
-            // STEP 9/16 - Create display program.
+            // Create display program.
             if (m_settings.displayProgram)
             {
                 WriteBinary_DisplayProgramBody(24576, 30719);
@@ -108,21 +108,21 @@ namespace ImageConverter
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
-            // STEP 06/16 - Save display file data.
+            // Save display file data.
             WriteDisplayFileData();
 
-            // STEP 07/16 - Save padding between files.
+            // Save padding between files.
             if (!m_settings.displayProgram)
             {
                 ushort bytesBetweenFiles = 2048;
                 WriteBinary_Padding(bytesBetweenFiles);
             }
 
-            // STEP 08/16 - Save attribute file data.
+            // Save attribute file data.
             int linesPerRow = 4;
             WriteAttributeFileData(m_displayData.GetAttributeFile1Data(), linesPerRow);
 
-            // STEP 9/16 - Create display program.
+            // Create display program.
             if (m_settings.displayProgram)
             {
                 WriteBinary_DisplayProgramBody(24576, 27647);
@@ -140,21 +140,21 @@ namespace ImageConverter
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
-            // STEP 06/16 - Save display file data.
+            // Save display file data.
             WriteDisplayFileData();
 
-            // STEP 07/16 - Save padding between files.
+            // Save padding between files.
             if (!m_settings.displayProgram)
             {
                 ushort bytesBetweenFiles = 2048;
                 WriteBinary_Padding(bytesBetweenFiles);
             }
 
-            // STEP 08/16 - Save attribute file data.
+            // Save attribute file data.
             int linesPerRow = 2;
             WriteAttributeFileData(m_displayData.GetAttributeFile1Data(), linesPerRow);
 
-            // STEP 9/16 - Create display program.
+            // Create display program.
             if (m_settings.displayProgram)
             {
                 WriteBinary_DisplayProgramBody(24576, 26111);
@@ -172,14 +172,14 @@ namespace ImageConverter
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
-            // STEP 06/16 - Save display file data.
+            // Save display file data.
             WriteDisplayFileData();
 
-            // STEP 08/16 - Save attribute file data.
+            // Save attribute file data.
             int linesPerRow = 1;
             WriteAttributeFileData(m_displayData.GetAttributeFile1Data(), linesPerRow);
 
-            // STEP 9/16 - Create display program.
+            // Create display program.
             if (m_settings.displayProgram)
             {
                 WriteBinary_DisplayProgramBody(22528, 23295);
@@ -191,7 +191,7 @@ namespace ImageConverter
         {
             ushort addrDisplayProgram;
 
-            // STEP 01/16 - Save display program header.
+            // Save display program header.
             if (m_settings.displayProgram)
             {
                 if (m_settings.targetROM)
@@ -205,10 +205,10 @@ namespace ImageConverter
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
-            // STEP 02/16 - Save display file data.
+            // Save display file data.
             WriteDisplayFileData();
 
-            // STEP 03/16 - Save attribute files 1 and 2.
+            // Save attribute files 1 and 2.
             int linesPerRow1 = 8;
             int linesPerRow2 = 4;
             int linesPerRow3 = 2;
@@ -216,23 +216,23 @@ namespace ImageConverter
             WriteAttributeFileData_Area(m_displayData.GetAttributeFile1Data(), linesPerRow1, linesPerRow2, linesPerRow3, linesPerRow4);
             WriteAttributeFileData_Area(m_displayData.GetAttributeFile2Data(), linesPerRow1, linesPerRow2, linesPerRow3, linesPerRow4);
 
-            // STEP 04/16 - Save attribute file data for page 1.
+            // Save attribute file data for page 1.
             linesPerRow2 = 8;
             linesPerRow3 = 0;
             linesPerRow4 = 1;
             WriteAttributeFileData_Area(m_displayData.GetAttributeFile1Data(), linesPerRow1, linesPerRow2, linesPerRow3, linesPerRow4);
 
-            // STEP 05/16 - Create display program.
+            // Create display program.
             if (m_settings.displayProgram && m_settings.targetROM)
             {
                 WriteBinary_DisplayProgramBody_Paging(22528, 28671);
             }
 
-            // STEP 06/16 - Save attribute file 2 .
+            // Save attribute file 2 .
             ushort m_byteCountBefore = m_byteCount;
             WriteAttributeFileData_Area(m_displayData.GetAttributeFile2Data(), linesPerRow1, linesPerRow2, linesPerRow3, linesPerRow4);
 
-            // STEP 07/16 - Create display program.
+            // Create display program.
             if (m_settings.displayProgram)
             {
                 ushort m_byteCountAfter = m_byteCount;
@@ -261,38 +261,38 @@ namespace ImageConverter
         {
             ushort addrDisplayProgram;
 
-            // STEP 01/16 - Save display program header.
+            // Save display program header.
             if (m_settings.displayProgram)
             {
                 addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + 6144 + 3072 + 3072);
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
-            // STEP 02/16 - Save display file data.
+            // Save display file data.
             WriteDisplayFileData();
 
-            // STEP 03/16 - Save padding between files.
+            // Save padding between files.
             if (!m_settings.displayProgram)
             {
                 ushort bytesBetweenFiles = 2048;
                 WriteBinary_Padding(bytesBetweenFiles);
             }
 
-            // STEP 04/16 - Save attribute file data.
+            // Save attribute file data.
             int linesPerRow = 4;
             WriteAttributeFileData(m_displayData.GetAttributeFile1Data(), linesPerRow);
 
-            // STEP 05/16 - Save padding between attribute files.
+            // Save padding between attribute files.
             if (!m_settings.displayProgram)
             {
                 ushort bytesBetweenFiles = 1024;
                 WriteBinary_Padding(bytesBetweenFiles);
             }
 
-            // STEP 06/16 - Save attribute file 2 data.
+            // Save attribute file 2 data.
             WriteAttributeFileData(m_displayData.GetAttributeFile2Data(), linesPerRow);
 
-            // STEP 07/16 - Create display program.
+            // Create display program.
             if (m_settings.displayProgram)
             {
                 ushort addrAttributeFile2 = (ushort)(m_startAddrAttributeFileData + 3072);
@@ -305,38 +305,38 @@ namespace ImageConverter
         {
             ushort addrDisplayProgram;
 
-            // STEP 01/16 - Save display program header.
+            // Save display program header.
             if (m_settings.displayProgram)
             {
                 addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + 6144 + 1536 + 1536);
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
-            // STEP 02/16 - Save display file data.
+            // Save display file data.
             WriteDisplayFileData();
 
-            // STEP 03/16 - Save padding between files.
+            // Save padding between files.
             if (!m_settings.displayProgram)
             {
                 ushort bytesBetweenFiles = 2048;
                 WriteBinary_Padding(bytesBetweenFiles);
             }
 
-            // STEP 04/16 - Save attribute file data.
+            // Save attribute file data.
             int linesPerRow = 2;
             WriteAttributeFileData(m_displayData.GetAttributeFile1Data(), linesPerRow);
 
-            // STEP 05/16 - Save padding between attribute files.
+            // Save padding between attribute files.
             if (!m_settings.displayProgram)
             {
                 ushort bytesBetweenFiles = 512;
                 WriteBinary_Padding(bytesBetweenFiles);
             }
 
-            // STEP 06/16 - Save attribute file 2 data.
+            // Save attribute file 2 data.
             WriteAttributeFileData(m_displayData.GetAttributeFile2Data(), linesPerRow);
 
-            // STEP 07/16 - Create display program.
+            // Create display program.
             if (m_settings.displayProgram)
             {
                 ushort addrAttributeFile2 = (ushort)(m_startAddrAttributeFileData + 1536);
@@ -349,31 +349,31 @@ namespace ImageConverter
         {
             ushort addrDisplayProgram;
 
-            // STEP 01/16 - Save display program header.
+            // Save display program header.
             if (m_settings.displayProgram)
             {
                 addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + 6144 + 768 + 768);
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
-            // STEP 02/16 - Save display file data.
+            // Save display file data.
             WriteDisplayFileData();
 
-            // STEP 04/16 - Save attribute file data.
+            // Save attribute file data.
             int linesPerRow = 1;
             WriteAttributeFileData(m_displayData.GetAttributeFile1Data(), linesPerRow);
 
-            // STEP 05/16 - Save padding between attribute files.
+            // Save padding between attribute files.
             if (!m_settings.displayProgram)
             {
                 ushort bytesBetweenFiles = 256;
                 WriteBinary_Padding(bytesBetweenFiles);
             }
 
-            // STEP 06/16 - Save attribute file 2 data.
+            // Save attribute file 2 data.
             WriteAttributeFileData(m_displayData.GetAttributeFile2Data(), linesPerRow);
 
-            // STEP 07/16 - Create display program.
+            // Create display program.
             if (m_settings.displayProgram)
             {
                 ushort addrAttributeFile2 = (ushort)(m_startAddrAttributeFileData + 768);

@@ -15,7 +15,7 @@ namespace ImageConverter
         {
             m_startAddrDestination = (m_settings.targetROM == true) ? (ushort)(0) : (ushort)(0x8000);
             m_startAddrDisplayFileData = (m_settings.displayProgram == true) ? (ushort)(m_startAddrDestination + 4) : m_startAddrDestination;
-            m_startAddrAttributeFileData = (ushort)(m_startAddrDisplayFileData + 0x1800);
+            m_startAddrAttributeFileData = (ushort)(m_startAddrDisplayFileData + m_displayFileLength);
         }
 
         // Write out data into file
@@ -70,7 +70,7 @@ namespace ImageConverter
             if (m_settings.displayProgram == true)
             {
                 WriteString_DisplayProgramBody (tw, 0x6000, "AFILE_DATA", 0x77FF, "AFILE_DATA_END");
-                WriteBinary_ToggleFlash (tw, 0x6000, "AFILE_DATA_END - AFILE_DATA");
+                WriteString_ToggleFlash (tw, 0x6000, "AFILE_DATA_END - AFILE_DATA");
             }
         }
         private void Save_Nx2_S (TextWriter tw)
@@ -96,7 +96,7 @@ namespace ImageConverter
             if (m_settings.displayProgram == true)
             {
                 WriteString_DisplayProgramBody (tw, 0x6000, "AFILE_DATA", 0x6BFF, "AFILE_DATA_END");
-                WriteBinary_ToggleFlash (tw, 0x6000, "AFILE_DATA_END - AFILE_DATA");
+                WriteString_ToggleFlash (tw, 0x6000, "AFILE_DATA_END - AFILE_DATA");
             }
         }
         private void Save_Nx4_S (TextWriter tw)
@@ -122,7 +122,7 @@ namespace ImageConverter
             if (m_settings.displayProgram == true)
             {
                 WriteString_DisplayProgramBody (tw, 0x6000, "AFILE_DATA", 0x65FF, "AFILE_DATA_END");
-                WriteBinary_ToggleFlash (tw, 0x6000, "AFILE_DATA_END - AFILE_DATA");
+                WriteString_ToggleFlash (tw, 0x6000, "AFILE_DATA_END - AFILE_DATA");
             }
         }
         private void Save_Nx8_S (TextWriter tw)
@@ -142,7 +142,7 @@ namespace ImageConverter
             if (m_settings.displayProgram == true)
             {
                 WriteString_DisplayProgramBody (tw, 0x5800, "AFILE_DATA", 0x5AFF, "AFILE_DATA_END");
-                WriteBinary_ToggleFlash (tw, 0x5800, "AFILE_DATA_END - AFILE_DATA");
+                WriteString_ToggleFlash (tw, 0x5800, "AFILE_DATA_END - AFILE_DATA");
             }
         }
         private void Save_Nx1_D (TextWriter tw)
@@ -195,7 +195,7 @@ namespace ImageConverter
             {
                 if (m_settings.targetROM == true)
                 {  
-                    WriteString_DisplayProgram2Body (tw, "AFILE_DATA2_SINGLE - BANK_OFFSET", (ushort)0x7000, "AFILE_DATA2_SINGLE_END - AFILE_DATA2_SINGLE");
+                    WriteString_DisplayProgram2Body (tw, "AFILE_DATA2_SINGLE - BANK_OFFSET", 0x7000, "AFILE_DATA2_SINGLE_END - AFILE_DATA2_SINGLE");
                 }
                 else
                 {
@@ -204,7 +204,7 @@ namespace ImageConverter
 
                 WriteString_ToggleFlashDoubleByte2 (tw, 0x5800, "AFILE_DATA1_DUAL_END - AFILE_DATA1_DUAL", 0x5C00, "AFILE_DATA2_DUAL_END - AFILE_DATA2_DUAL", 0x6000, "AFILE_DATA1_SINGLE_END - AFILE_DATA1_SINGLE", 0x7000, "AFILE_DATA2_SINGLE_END - AFILE_DATA2_SINGLE");
 
-                if (m_settings.targetROM == true && m_settings.targetROM == true)
+                if (m_settings.targetROM == true)
                 {
                     ushort numberOfBytes = (ushort)(0x3FBD - m_byteCount);
                     WriteString_Padding_NoNewLine (tw, numberOfBytes, "PADDING3");
@@ -338,7 +338,7 @@ namespace ImageConverter
         {
             WriteString_NewLine (tw);
             WriteString (tw, "DISPLAY_IMAGE:\n");
-            WriteString_CopyMemory (tw, "DFILE_DATA", 0x4000, "AFILE_DATA1_SINGLE_END - DFILE_DATA");
+            WriteString_CopyMemory (tw, "DFILE_DATA", m_startAddrDisplayFile, "AFILE_DATA1_SINGLE_END - DFILE_DATA");
             WriteString_SelectAttributeMode (tw);
             WriteString_IdentifyBank (tw);
 
@@ -367,13 +367,13 @@ namespace ImageConverter
 
             if (startAddrAttributeFile != 0x5800)
             {
-                WriteString_CopyMemory (tw, "DFILE_DATA", 0x4000, "DFILE_DATA_END - DFILE_DATA");
+                WriteString_CopyMemory (tw, "DFILE_DATA", m_startAddrDisplayFile, "DFILE_DATA_END - DFILE_DATA");
                 WriteString_CopyMemory (tw, startAddrAttributeFileString, startAddrAttributeFile, attribsFileLength);
             }
             else
             {
                 String attribsFileLengthWrite = endAddrAttributeFileString + " - DFILE_DATA";
-                WriteString_CopyMemory (tw, "DFILE_DATA", 0x4000, attribsFileLengthWrite);
+                WriteString_CopyMemory (tw, "DFILE_DATA", m_startAddrDisplayFile, attribsFileLengthWrite);
             }
 
             WriteString_SelectAttributeMode (tw);
@@ -386,19 +386,19 @@ namespace ImageConverter
 
             if (startAddrAttributeFile1 != 0x5800)
             {
-                WriteString_CopyMemory (tw, "DFILE_DATA", 0x4000, "DFILE_DATA_END - DFILE_DATA");
+                WriteString_CopyMemory (tw, "DFILE_DATA", m_startAddrDisplayFile, "DFILE_DATA_END - DFILE_DATA");
                 WriteString_CopyMemory (tw, "AFILE_DATA1", startAddrAttributeFile1, "AFILE_DATA1_END - AFILE_DATA1");
             }
             else
             {
-                WriteString_CopyMemory (tw, "DFILE_DATA", 0x4000, "AFILE_DATA1_END - DFILE_DATA");
+                WriteString_CopyMemory (tw, "DFILE_DATA", m_startAddrDisplayFile, "AFILE_DATA1_END - DFILE_DATA");
             }
             WriteString_CopyMemory (tw, "AFILE_DATA2", startAddrAttributeFile2, "AFILE_DATA2_END - AFILE_DATA2");
 
             WriteString_SelectAttributeMode (tw);
             WriteString_SetBorder (tw);
         }
-        private void WriteBinary_ToggleFlash (TextWriter tw, ushort startAddrAttributesFile, String attributesFileLength)
+        private void WriteString_ToggleFlash (TextWriter tw, ushort startAddrAttributesFile, String attributesFileLength)
         {
             WriteString (tw, "; Read keyboard half row A to G\n\n");
             WriteString (tw, "READ_KEYBOARD:\n");

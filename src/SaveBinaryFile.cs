@@ -14,7 +14,7 @@ namespace ImageConverter
         {
             m_startAddrDestination = (m_settings.targetROM ? (ushort)0 : (ushort)32768);
             m_startAddrDisplayFileData = (m_settings.displayProgram ? (ushort)(m_startAddrDestination + 4) : m_startAddrDestination);
-            m_startAddrAttributeFileData = (ushort)(m_startAddrDisplayFileData + 6144);
+            m_startAddrAttributeFileData = (ushort)(m_startAddrDisplayFileData + m_displayFileLength);
         }
 
         ~OutputBinaryData()
@@ -72,7 +72,7 @@ namespace ImageConverter
 
             if (m_settings.displayProgram)
             {
-                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + 6144 + 6144);
+                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + m_displayFileLength + 6144);
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
@@ -104,7 +104,7 @@ namespace ImageConverter
 
             if (m_settings.displayProgram)
             {
-                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + 6144 + 3072);
+                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + m_displayFileLength + 3072);
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
@@ -136,7 +136,7 @@ namespace ImageConverter
 
             if (m_settings.displayProgram)
             {
-                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + 6144 + 1536);
+                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + m_displayFileLength + 1536);
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
@@ -168,7 +168,7 @@ namespace ImageConverter
 
             if (m_settings.displayProgram)
             {
-                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + 6144 + 768);
+                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + m_displayFileLength + 768);
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
@@ -196,11 +196,11 @@ namespace ImageConverter
             {
                 if (m_settings.targetROM)
                 {
-                    addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + 6144 + 6144);
+                    addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + m_displayFileLength + 6144);
                 }
                 else
                 {
-                    addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + 6144 + 6144 + 4096);
+                    addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + m_displayFileLength + 6144 + 4096);
                 }
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
@@ -209,18 +209,18 @@ namespace ImageConverter
             WriteDisplayFileData();
 
             // Save attribute files 1 and 2.
-            int linesPerRow1 = 8;
-            int linesPerRow2 = 4;
-            int linesPerRow3 = 2;
-            int linesPerRow4 = 2;
-            WriteAttributeFileData_Area(m_displayData.GetAttributeFile1Data(), linesPerRow1, linesPerRow2, linesPerRow3, linesPerRow4);
-            WriteAttributeFileData_Area(m_displayData.GetAttributeFile2Data(), linesPerRow1, linesPerRow2, linesPerRow3, linesPerRow4);
+            int priorLinesPerRow = 8;
+            int linesPerRow = 4;
+            int startArea = 2;
+            int endArea = 2;
+            WriteAttributeFileData_Area(m_displayData.GetAttributeFile1Data(), priorLinesPerRow, linesPerRow, startArea, endArea);
+            WriteAttributeFileData_Area(m_displayData.GetAttributeFile2Data(), priorLinesPerRow, linesPerRow, startArea, endArea);
 
             // Save attribute file data for page 1.
-            linesPerRow2 = 8;
-            linesPerRow3 = 0;
-            linesPerRow4 = 1;
-            WriteAttributeFileData_Area(m_displayData.GetAttributeFile1Data(), linesPerRow1, linesPerRow2, linesPerRow3, linesPerRow4);
+            linesPerRow = 8;
+            startArea = 0;
+            endArea = 1;
+            WriteAttributeFileData_Area(m_displayData.GetAttributeFile1Data(), priorLinesPerRow, linesPerRow, startArea, endArea);
 
             // Create display program.
             if (m_settings.displayProgram && m_settings.targetROM)
@@ -229,17 +229,17 @@ namespace ImageConverter
             }
 
             // Save attribute file 2 .
-            ushort m_byteCountBefore = m_byteCount;
-            WriteAttributeFileData_Area(m_displayData.GetAttributeFile2Data(), linesPerRow1, linesPerRow2, linesPerRow3, linesPerRow4);
+            ushort byteCountBefore = m_byteCount;
+            WriteAttributeFileData_Area(m_displayData.GetAttributeFile2Data(), priorLinesPerRow, linesPerRow, startArea, endArea);
 
             // Create display program.
             if (m_settings.displayProgram)
             {
-                ushort m_byteCountAfter = m_byteCount;
+                ushort byteCountAfter = m_byteCount;
 
                 if (m_settings.targetROM)
                 {                 
-                    WriteBinary_DisplayProgram2Body(m_byteCountAfter, m_byteCountBefore, 28672, 4096);
+                    WriteBinary_DisplayProgram2Body(byteCountAfter, byteCountBefore, 28672, 4096);
                 }
                 else
                 {
@@ -252,7 +252,7 @@ namespace ImageConverter
                 {
                     ushort paddingBytes = (ushort)(16317 - m_byteCount);
                     WriteBinary_Padding(paddingBytes);
-                    WriteBinary_Jump(m_byteCountAfter);
+                    WriteBinary_Jump(byteCountAfter);
                 }
             }
         }
@@ -264,7 +264,7 @@ namespace ImageConverter
             // Save display program header.
             if (m_settings.displayProgram)
             {
-                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + 6144 + 3072 + 3072);
+                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + m_displayFileLength + 3072 + 3072);
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
@@ -308,7 +308,7 @@ namespace ImageConverter
             // Save display program header.
             if (m_settings.displayProgram)
             {
-                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + 6144 + 1536 + 1536);
+                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + m_displayFileLength + 1536 + 1536);
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
@@ -352,7 +352,7 @@ namespace ImageConverter
             // Save display program header.
             if (m_settings.displayProgram)
             {
-                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + 6144 + 768 + 768);
+                addrDisplayProgram = (ushort)(m_startAddrDisplayFileData + m_displayFileLength + 768 + 768);
                 WriteBinary_DisplayProgramJump(addrDisplayProgram);
             }
 
@@ -384,12 +384,12 @@ namespace ImageConverter
 
         byte DetermineDisplayMode()
         {
-            int byteCwidth = (((int)m_settings.cellWidth == 4) ? 128 : 0);
-            int byteEncoding = (((int)m_settings.encodingSize == 2) ? 8 : 0);
-            int byteNumColours = (((int)m_settings.numberOfColours == 64) ? 4 : 0);
+            int byteCellWidth = ((m_settings.cellWidth == 4) ? 128 : 0);
+            int byteEncoding = ((m_settings.encodingSize == 2) ? 8 : 0);
+            int byteNumColours = ((m_settings.numberOfColours == 64) ? 4 : 0);
             int byteCellHeight;
 
-            switch ((int)m_settings.cellHeight)
+            switch (m_settings.cellHeight)
             {
                 case 1:
                     byteCellHeight = 3;
@@ -406,15 +406,15 @@ namespace ImageConverter
                     break;
             }
 
-            return (byte)(byteCwidth + byteEncoding + byteNumColours + byteCellHeight);
+            return (byte)(byteCellWidth + byteEncoding + byteNumColours + byteCellHeight);
         }
 
         private void WriteBinary_DisplayProgramBody_Paging(ushort startAddrAttributeFile, ushort endAddrAttributeFile)
         {
             ushort attributeFile2Length = (ushort)(endAddrAttributeFile - startAddrAttributeFile + 1);
-            ushort copyLength = (ushort)(6144 + attributeFile2Length);
+            ushort copyLength = (ushort)(m_displayFileLength + attributeFile2Length);
 
-            WriteBinary_CopyMemory(this.m_startAddrDisplayFileData, 0x4000, copyLength);
+            WriteBinary_CopyMemory(this.m_startAddrDisplayFileData, m_startAddrDisplayFile, copyLength);
 
             WriteBinary_SelectAttributeMode();
 
@@ -439,13 +439,13 @@ namespace ImageConverter
 
             if (startAddrAttributeFile != 0x5800)
             {
-                WriteBinary_CopyMemory(m_startAddrDisplayFileData, 0x4000, 6144);
+                WriteBinary_CopyMemory(m_startAddrDisplayFileData, m_startAddrDisplayFile, m_displayFileLength);
                 WriteBinary_CopyMemory(m_startAddrAttributeFileData, startAddrAttributeFile, attributeFileLength);
             }
             else
             {
-                ushort combinedLength = (ushort)(6144 + attributeFileLength);
-                WriteBinary_CopyMemory(m_startAddrDisplayFileData, 0x4000, combinedLength);
+                ushort combinedLength = (ushort)(m_displayFileLength + attributeFileLength);
+                WriteBinary_CopyMemory(m_startAddrDisplayFileData, m_startAddrDisplayFile, combinedLength);
             }
 
             WriteBinary_SelectAttributeMode();
@@ -460,13 +460,13 @@ namespace ImageConverter
 
             if (startAddrAttributeFile1 != 0x5800)
             {
-                WriteBinary_CopyMemory(m_startAddrDisplayFileData, 0x4000, 6144);
+                WriteBinary_CopyMemory(m_startAddrDisplayFileData, m_startAddrDisplayFile, m_displayFileLength);
                 WriteBinary_CopyMemory(m_startAddrAttributeFileData, startAddrAttributeFile1, attributeFile1Length);
             }
             else
             {
-                ushort combinedLength = (ushort)(6144 + attributeFile1Length);
-                WriteBinary_CopyMemory(m_startAddrDisplayFileData, 0x4000, combinedLength);
+                ushort combinedLength = (ushort)(m_displayFileLength + attributeFile1Length);
+                WriteBinary_CopyMemory(m_startAddrDisplayFileData, m_startAddrDisplayFile, combinedLength);
             }
 
             WriteBinary_CopyMemory(startAddrAttributeFile2Data, startAddrAttributeFile2, attributeFile2Length);
@@ -518,7 +518,7 @@ namespace ImageConverter
             WriteBinary_Byte(0x20);
             WriteBinary_Byte(0xF8);
             WriteBinary_Byte(0x18);   // Relative Jump Short
-            WriteBinary_Byte((byte)(0xDD)); // Length of -35 (0xDD).
+            WriteBinary_Byte(0xDD); // Length of -35 (0xDD).
         }
 
         private void WriteBinary_ToggleFlashDoubleByte(ushort startAddrAttributesFile1, ushort attributesFile1Length, ushort startAddrAttributesFile2, ushort attributesFile2Length)
@@ -572,7 +572,7 @@ namespace ImageConverter
             WriteBinary_Byte(0x20);
             WriteBinary_Byte(0xF8);
             WriteBinary_Byte(0x18);   // Relative Jump Short
-            WriteBinary_Byte((byte)(0xD3)); // Length of -45 (0xD3).
+            WriteBinary_Byte(0xD3); // Length of -45 (0xD3).
         }
 
         private void WriteBinary_ToggleFlashDoubleByte2(ushort startAddrAttributesFile1Dual, ushort attributesFile1DualLength, ushort startAddrAttributesFile2Dual, ushort attributesFile2DualLength, ushort startAddrAttributesFile1Single, ushort attributesFile1SingleLength, ushort startAddrAttributesFile2Single, ushort attributesFile2SingleLength)
@@ -633,7 +633,7 @@ namespace ImageConverter
             WriteBinary_Byte(0x20);
             WriteBinary_Byte(0xF8);
             WriteBinary_Byte(0x18);
-            WriteBinary_Byte((byte)0xC8);
+            WriteBinary_Byte(0xC8);
 
             WriteBinary_Byte(0x7E);
             WriteBinary_Byte(0xEE);
@@ -678,7 +678,7 @@ namespace ImageConverter
             WriteBinary_Byte(0x01);   // LD BC, 7FDF
             WriteBinary_Word(0x7FDF);
             WriteBinary_Byte(0x3E);
-            WriteBinary_Byte((byte)(displayMode)); // 0 = Select attributes in 64 (2 colours per 8x8 cell), and full-height 8x8 cells.
+            WriteBinary_Byte(displayMode); // 0 = Select attributes in 64 (2 colours per 8x8 cell), and full-height 8x8 cells.
             WriteBinary_Byte(0xED);
             WriteBinary_Byte(0x79);
         }
@@ -764,7 +764,7 @@ namespace ImageConverter
 
         void WriteDisplayFileData()
         {
-            byte[,] m_displayFileData = m_displayData.GetDisplayFileData();
+            byte[,] displayFileData = m_displayData.GetDisplayFileData();
 
             for (int thirdRows = 0; thirdRows < 3; thirdRows++)
             {
@@ -773,9 +773,9 @@ namespace ImageConverter
                     for (int columnsPerRow = 0; columnsPerRow < 8; columnsPerRow++)
                     {
                         int index = (thirdRows * (8 * 8)) + (columnsPerRow * 8) + rowsPerThird;
-                        for (int g = 0; g < 32; g++)
+                        for (int column = 0; column < 32; column++)
                         {
-                            WriteBinary_Byte(m_displayFileData[index, g]);
+                            WriteBinary_Byte(displayFileData[index, column]);
                         }
                     }
                 }
@@ -784,7 +784,7 @@ namespace ImageConverter
 
         void WriteBinary_Padding(ushort numberOfBytes)
         {
-            for (int g = 0; g < numberOfBytes; g++)
+            for (int index = 0; index < numberOfBytes; index++)
             {
                 WriteBinary_Byte(0xFF);
             }
@@ -807,9 +807,9 @@ namespace ImageConverter
                     for (int columnsPerRow = 0; columnsPerRow < 8; columnsPerRow++)
                     {
                         int index = (thirdRows * (8 * priorLinesPerRow)) + (columnsPerRow * linesPerRow) + eachNRows;
-                        for (int g = 0; g < 32; g++)
+                        for (int column = 0; column < 32; column++)
                         {
-                            WriteBinary_Byte(attributeFileData[index, g]);
+                            WriteBinary_Byte(attributeFileData[index, column]);
                         }
                     }
                 }

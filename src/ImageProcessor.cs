@@ -38,32 +38,32 @@ namespace ImageConverter
 
         public Bitmap ProcessImage()
         {            
-            Bitmap bmp1 = null;
-            Bitmap bmp2 = null;
+            Bitmap reducedColourBitmap = null;
+            Bitmap attributizedBitmap = null;
 
             if (m_settings.dithered)
             {
                 switch (m_settings.numberOfColours)
                 {
-                    default: bmp1 = GenerateBitmapColours8Dithered(); break;
-                    case 15: bmp1 = GenerateBitmapColours15Dithered(); break;
-                    case 64: bmp1 = GenerateBitmapColours64Dithered(); break;
+                    default: reducedColourBitmap = GenerateBitmapColours8Dithered(); break;
+                    case 15: reducedColourBitmap = GenerateBitmapColours15Dithered(); break;
+                    case 64: reducedColourBitmap = GenerateBitmapColours64Dithered(); break;
                 }                
             }
             else
             {
                 switch (m_settings.numberOfColours)
                 {
-                    default: bmp1 = GenerateBitmapColours8(); break;
-                    case 15: bmp1 = GenerateBitmapColours15(); break;
-                    case 64: bmp1 = GenerateBitmapColours64(); break;
+                    default: reducedColourBitmap = GenerateBitmapColours8(); break;
+                    case 15: reducedColourBitmap = GenerateBitmapColours15(); break;
+                    case 64: reducedColourBitmap = GenerateBitmapColours64(); break;
                 }
             }
 
-            bmp2 = Attributize(bmp1);
-            bmp1.Dispose();
+            attributizedBitmap = Attributize(reducedColourBitmap);
+            reducedColourBitmap.Dispose();
 
-            return bmp2;
+            return attributizedBitmap;
         }
 
         public Color[,,] FetchAttributeColours()
@@ -761,9 +761,9 @@ namespace ImageConverter
         {        
             int aggression = 21;            
 
-            int redDiff1 = (int)((int)requiredColour.R - ((int)c1.R + aggression));
-            int greenDiff1 = (int)((int)requiredColour.G - ((int)c1.G + aggression));
-            int blueDiff1 = (int)((int)requiredColour.B - ((int)c1.B + aggression));
+            int redDiff1 = requiredColour.R - (c1.R + aggression);
+            int greenDiff1 = requiredColour.G - (c1.G + aggression);
+            int blueDiff1 = requiredColour.B - (c1.B + aggression);
 
             float actualGRBDistance1 = (redDiff1 * redDiff1) + (greenDiff1 * greenDiff1) + (blueDiff1 * blueDiff1);
 
@@ -772,9 +772,9 @@ namespace ImageConverter
             Color nearestColour = c1;
 
 
-            int redDiff2 = (int)((int)requiredColour.R - ((int)c2.R + aggression));
-            int greenDiff2= (int)((int)requiredColour.G - ((int)c2.G + aggression));
-            int blueDiff2= (int)((int)requiredColour.B - ((int)c2.B + aggression));
+            int redDiff2 = requiredColour.R - (c2.R + aggression);
+            int greenDiff2 = requiredColour.G - (c2.G + aggression);
+            int blueDiff2 = requiredColour.B - (c2.B + aggression);
 
             float actualGRBDist2 = (redDiff2 * redDiff2) + (greenDiff2 * greenDiff2) + (blueDiff2 * blueDiff2);
 
@@ -805,17 +805,9 @@ namespace ImageConverter
 
         private Color FindNearestColour64(Color actualColour)
         {
-            int r;
-            int g;
-            int b;
-
-            r = actualColour.R;
-            g = actualColour.G;
-            b = actualColour.B;
-
-            int red = GetPixelValue64(r);
-            int green = GetPixelValue64(g);
-            int blue = GetPixelValue64(b);            
+            int red = GetPixelValue64(actualColour.R);
+            int green = GetPixelValue64(actualColour.G);
+            int blue = GetPixelValue64(actualColour.B);
 
             return Color.FromArgb(red, green, blue);
         }
@@ -827,7 +819,7 @@ namespace ImageConverter
             int r;
             int g;
             int b;
-            int xDiff;
+            int redDiff;
 
             int range = 0;
 
@@ -848,30 +840,30 @@ namespace ImageConverter
                         colourByte = 170;
                     }
 
-                    int pseudoRed = (index & 4) >> 2;
-                    int pseudoGreen = (index & 2) >> 1;
+                    int pseudoGreen = (index & 4) >> 2;
+                    int pseudoRed = (index & 2) >> 1;
                     int pseudoBlue = (index & 1) >> 0;
 
-                    pseudoRed = colourByte * pseudoRed;
                     pseudoGreen = colourByte * pseudoGreen;
+                    pseudoRed = colourByte * pseudoRed;
                     pseudoBlue = colourByte * pseudoBlue;
 
-                    Color tmpColour = Color.FromArgb(pseudoGreen, pseudoRed, pseudoBlue);
+                    Color tmpColour = Color.FromArgb(pseudoRed, pseudoGreen, pseudoBlue);
 
 
                     r = actualColour.R;
                     g = actualColour.G;
                     b = actualColour.B;
 
-                    xDiff = (int)((int)r - ((int)pseudoGreen + range));
-                    int yDiff = (int)((int)g - ((int)pseudoRed + range));
-                    int zDiff = (int)((int)b - ((int)pseudoBlue + range));
+                    redDiff = r - (pseudoRed + range);
+                    int greenDiff = g - (pseudoGreen + range);
+                    int blueDiff = b - (pseudoBlue + range);
 
-                    int xDistance = xDiff * xDiff + yDiff * yDiff + zDiff * zDiff;
+                    int distance = redDiff * redDiff + greenDiff * greenDiff + blueDiff * blueDiff;
 
-                    if (xDistance < minDistance)
+                    if (distance < minDistance)
                     {
-                        minDistance = xDistance;
+                        minDistance = distance;
                         nearestColour = tmpColour;
                     }
                 }                
@@ -882,48 +874,21 @@ namespace ImageConverter
 
         private Color FindNearestColour8(Color actualColour)
         {
-            int r;
-            int g;
-            int b;
-
-            r = actualColour.R;
-            g = actualColour.G;
-            b = actualColour.B;            
-                        
-            int red = GetPixelValue8(r);
-            int green = GetPixelValue8(g);
-            int blue = GetPixelValue8(b);           
+            int red = GetPixelValue8(actualColour.R);
+            int green = GetPixelValue8(actualColour.G);
+            int blue = GetPixelValue8(actualColour.B);
 
             return Color.FromArgb(red, green, blue);
         }
 
         private int GetRGBIndex6Bit(Color c)
         {
-            int index6Bit = (((int)c.G >> 6) << 4) + (((int)c.R >> 6) << 2) + (((int)c.B >> 6) << 0);
-            return index6Bit;
+            return ((c.G >> 6) << 4) + ((c.R >> 6) << 2) + (c.B >> 6);
         }
 
         private Color GetColour(int index)
         {
-            Color outColour = new Color();
-
-            int r = index >> 4;
-            if (r == 1)
-            {
-                r = 85;
-            }
-            else if (r == 2)
-            {
-                r = 170;
-            }
-            else if (r == 3)
-            {
-                r = 255;
-            }
-
-
-            int g = (index & 0xC) >> 2;
-
+            int g = index >> 4;
             if (g == 1)
             {
                 g = 85;
@@ -935,6 +900,22 @@ namespace ImageConverter
             else if (g == 3)
             {
                 g = 255;
+            }
+
+
+            int r = (index & 0xC) >> 2;
+
+            if (r == 1)
+            {
+                r = 85;
+            }
+            else if (r == 2)
+            {
+                r = 170;
+            }
+            else if (r == 3)
+            {
+                r = 255;
             }
 
             int b = (index) & 0x3;
@@ -951,25 +932,17 @@ namespace ImageConverter
                 b = 255;
             }
 
-            outColour = Color.FromArgb(255, g,r,b);
-
-            return outColour;
+            return Color.FromArgb(255, r, g, b);
         }
 
         private int GetPixelValue64(int pixelValue)
         {
-            int r = (pixelValue & 0xC0) >> 6;
-            int tmpPixelValue = r * 85;
-
-            return tmpPixelValue;
+            return ((pixelValue & 0xC0) >> 6) * 85;
         }
 
         private int GetPixelValue8(int pixelValue)
         {
-            int rSmall = (pixelValue & 0x80) >> 7;
-            int newPixelSmall = rSmall * 170;
-
-            return newPixelSmall;
+            return ((pixelValue & 0x80) >> 7) * 170;
         }
 
         private Color White()
@@ -982,7 +955,7 @@ namespace ImageConverter
             return Color.FromArgb(0, 0, 0);
         }
 
-        private void ApplyError(ref Bitmap bmp, int xPos, int yPos, Color actualColour, Color nearestColour, int weighting, int WeightingDivisor)
+        private void ApplyError(ref Bitmap bmp, int xPos, int yPos, Color actualColour, Color nearestColour, int weighting, int weightingDivisor)
         {
             int r;
             int g;
@@ -990,17 +963,17 @@ namespace ImageConverter
 
             if (xPos >= 0 && xPos < maxPixelsWide && yPos >= 0 && yPos < maxPixelsHigh)
             {
-                int redDiff = (int)actualColour.R - (int)nearestColour.R;
-                int greenDiff = (int)actualColour.G - (int)nearestColour.G;
-                int blueDiff = (int)actualColour.B - (int)nearestColour.B;
+                int redDiff = actualColour.R - nearestColour.R;
+                int greenDiff = actualColour.G - nearestColour.G;
+                int blueDiff = actualColour.B - nearestColour.B;
 
                 r = bmp.GetPixel(xPos, yPos).R;
                 g = bmp.GetPixel(xPos, yPos).G;
                 b = bmp.GetPixel(xPos, yPos).B;
 
-                r = Truncate(r + (weighting * redDiff) / WeightingDivisor);
-                g = Truncate(g + (weighting * greenDiff) / WeightingDivisor);
-                b = Truncate(b + (weighting * blueDiff) / WeightingDivisor);
+                r = Truncate(r + (weighting * redDiff) / weightingDivisor);
+                g = Truncate(g + (weighting * greenDiff) / weightingDivisor);
+                b = Truncate(b + (weighting * blueDiff) / weightingDivisor);
 
                 Color newColour = Color.FromArgb(r, g, b);
 

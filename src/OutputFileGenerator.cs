@@ -67,19 +67,19 @@ namespace ImageConverter
 
         private void GenerateAttributeFileBytes()
         {
-            int constant = 8 / m_settings.cellHeight;
-            int construct = constant;
+            int linesPerRow = 8 / m_settings.cellHeight;
+            int priorLinesPerRow = linesPerRow;
             for (int byteThird = 0; byteThird < 3; byteThird++)
             {
                 if (m_settings.cellHeight == 1 && m_settings.encodingSize == 2 && byteThird == 2)
                 {
-                    constant = 4;
+                    linesPerRow = 4;
                 }
                 
-                for (int line = 0; line < constant; line++)
+                for (int line = 0; line < linesPerRow; line++)
                     for (int byteRow = 0; byteRow < 8; byteRow++)
                     {
-                        int lineValue = (byteThird * 8 * construct) + (byteRow * constant) + line;
+                        int lineValue = (byteThird * 8 * priorLinesPerRow) + (byteRow * linesPerRow) + line;
                         for (int column = 0; column < 32; column++)
                         {
                             byte attrByte1;

@@ -138,9 +138,7 @@ namespace ImageConverter
             int charLen = 1024;
             StringBuilder buffer = new StringBuilder(charLen);
 
-            string inipath = conversionSettingsFilePath;
-
-            FileInfo fi = new FileInfo(inipath);
+            FileInfo fi = new FileInfo(conversionSettingsFilePath);
             string FullPath = fi.FullName;
 
             ConversionSettings conversionSettings = new ConversionSettings();

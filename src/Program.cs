@@ -29,10 +29,9 @@ namespace ImageConverter
                 string outputPath = args[1];
                 string settingsPath = args[2];
 
-                ImageConverterHeadless pl = new ImageConverterHeadless();
-                bool unable_to_process_command_line = !pl.ProcessCmdLine(sourcePath, outputPath, settingsPath);
+                ImageConverterHeadless imageConverterHeadless = new ImageConverterHeadless();
 
-                if(!unable_to_process_command_line) {
+                if(imageConverterHeadless.ProcessCmdLine(sourcePath, outputPath, settingsPath)) {
                     return 0; // success
                 }
 		return -1;  // failure

@@ -48,7 +48,7 @@ namespace ImageConverter
             InitializeComponent();
         }       
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void frmImageConverter_Load(object sender, EventArgs e)
         {
             m_processing = false;
             LoadIniFile();
@@ -75,9 +75,9 @@ namespace ImageConverter
 
             EnableControls(false);
             ConversionSettings settings = FetchConversionSettings();
-            ImageProcessor processImage = new ImageProcessor(settings, new Bitmap(picOriginal.Image));
-            picProcessed.Image = processImage.ProcessImage();
-            m_attributeColours = processImage.FetchAttributeColours();
+            ImageProcessor imageProcessor = new ImageProcessor(settings, new Bitmap(picOriginal.Image));
+            picProcessed.Image = imageProcessor.ProcessImage();
+            m_attributeColours = imageProcessor.FetchAttributeColours();
             EnableControls(true);
 
             m_processing = false;
@@ -923,7 +923,7 @@ namespace ImageConverter
                     break;
             }
 
-            WritePrivateProfileString("Paths", "OpenType", openType.ToString(), pathName + "\\" + SETTINGS_FILE_NAME);
+            WritePrivateProfileString("Paths", "OpenType", openType, pathName + "\\" + SETTINGS_FILE_NAME);
 
             String saveImageType;
             switch (m_lastSaveImageFilterIndex)
@@ -953,7 +953,7 @@ namespace ImageConverter
                     break;
             }
 
-            WritePrivateProfileString("Paths", "SaveImageType", saveImageType.ToString(), pathName + "\\" + SETTINGS_FILE_NAME);
+            WritePrivateProfileString("Paths", "SaveImageType", saveImageType, pathName + "\\" + SETTINGS_FILE_NAME);
 
             String saveTapeType;
             switch (m_lastSaveTapeFilterIndex)
@@ -971,7 +971,7 @@ namespace ImageConverter
                     break;
             }
 
-            WritePrivateProfileString("Paths", "SaveTapeType", saveTapeType.ToString(), pathName + "\\" + SETTINGS_FILE_NAME);
+            WritePrivateProfileString("Paths", "SaveTapeType", saveTapeType, pathName + "\\" + SETTINGS_FILE_NAME);
 
             
             // Settings
@@ -1010,7 +1010,7 @@ namespace ImageConverter
                 attributeSize = "8x8";
             }
 
-            WritePrivateProfileString("Settings", "AttributeSize", attributeSize.ToString(), pathName + "\\" + SETTINGS_FILE_NAME);
+            WritePrivateProfileString("Settings", "AttributeSize", attributeSize, pathName + "\\" + SETTINGS_FILE_NAME);
 
             String numberOfColours;
             if (radButton64.Checked)
@@ -1026,7 +1026,7 @@ namespace ImageConverter
                 numberOfColours = "8";
             }
 
-            WritePrivateProfileString("Settings", "NumberOfColours", numberOfColours.ToString(), pathName + "\\" + SETTINGS_FILE_NAME);
+            WritePrivateProfileString("Settings", "NumberOfColours", numberOfColours, pathName + "\\" + SETTINGS_FILE_NAME);
 
             String encodingSize;
             if (radButtonDoubleByte.Checked)
@@ -1038,7 +1038,7 @@ namespace ImageConverter
                 encodingSize = "1";
             }
 
-            WritePrivateProfileString("Settings", "EncodingSize", encodingSize.ToString(), pathName + "\\" + SETTINGS_FILE_NAME);
+            WritePrivateProfileString("Settings", "EncodingSize", encodingSize, pathName + "\\" + SETTINGS_FILE_NAME);
 
             WritePrivateProfileString("Settings", "Dithered", chkDithered.Checked.ToString(), pathName + "\\" + SETTINGS_FILE_NAME);
 
@@ -1060,7 +1060,7 @@ namespace ImageConverter
                 outputType = "Binary";
             }
 
-            WritePrivateProfileString("Settings", "OutputType", outputType.ToString(), pathName + "\\" + SETTINGS_FILE_NAME);
+            WritePrivateProfileString("Settings", "OutputType", outputType, pathName + "\\" + SETTINGS_FILE_NAME);
             WritePrivateProfileString("Settings", "DisplayProgram", chkDisplayProgram.Checked.ToString(), pathName + "\\" + SETTINGS_FILE_NAME);
             WritePrivateProfileString("Settings", "TargetROM", chkTargetROM.Checked.ToString(), pathName + "\\" + SETTINGS_FILE_NAME);
             WritePrivateProfileString("Settings", "TabIndent", chkTabIndent.Checked.ToString(), pathName + "\\" + SETTINGS_FILE_NAME);
@@ -2095,7 +2095,7 @@ namespace ImageConverter
             this.Text = "SPECTRA Image Converter";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.ImageConverter_FormClosing);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.frmImageConverter_FormClosed);
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.frmImageConverter_Load);
             this.DragDrop += new System.Windows.Forms.DragEventHandler(this.ImageConverter_DragDrop);
             this.DragEnter += new System.Windows.Forms.DragEventHandler(this.ImageConverter_DragEnter);
             this.DragOver += new System.Windows.Forms.DragEventHandler(this.ImageConverter_DragOver);

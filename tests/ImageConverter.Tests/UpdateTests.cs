@@ -256,7 +256,7 @@ namespace ImageConverter.Tests
 
             using (frmImageConverter form = new frmImageConverter())
             {
-                Ui.Call(form, "Form1_Load", form, EventArgs.Empty);
+                Ui.Call(form, "frmImageConverter_Load", form, EventArgs.Empty);
             }
 
             Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), package)));

@@ -32,7 +32,7 @@ namespace ImageConverter.Tests
         private static frmImageConverter Start()
         {
             frmImageConverter form = new frmImageConverter();
-            Ui.Call(form, "Form1_Load", form, EventArgs.Empty);
+            Ui.Call(form, "frmImageConverter_Load", form, EventArgs.Empty);
             return form;
         }
 

@@ -31,7 +31,6 @@ namespace Utilities
 
         public static bool PerformUpdateCheck(Form parent, IUpdaterDetails updaterDetails)
         {
-            bool b = false;
             using (frmUpdateChecker check = new frmUpdateChecker(websiteRoot, parent))
             {
                 DialogResult dr = check.ShowDialog();
@@ -62,7 +61,7 @@ namespace Utilities
                     }
                 }
             }
-            return b;
+            return false;
         }
 
         #region App Update Info class
@@ -201,7 +200,7 @@ namespace Utilities
         /// </summary>
         public static void LaunchInstaller(string installerPath, IUpdaterDetails updaterDetails)
         {
-            updaterDetails.LastUpdatePackage = System.IO.Path.GetFileName(installerPath);
+            updaterDetails.LastUpdatePackage = Path.GetFileName(installerPath);
             string msiPath = ExtractMsiFromZip(installerPath);
             string updateLauncher = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "UpdateLauncher.exe");
             ProcessStartInfo psi = new ProcessStartInfo();

@@ -20,7 +20,7 @@ namespace ImageConverter
 	}
 
 	//Delegate used to store files to load sent from the Open file dialog
-	public delegate void FileToLoad(string fil);
+	public delegate void FileToLoad(string fileName);
 
 	class ImageConverterHeadless
 	{

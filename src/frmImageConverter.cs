@@ -599,7 +599,7 @@ namespace ImageConverter
             UpdateControls();
         }
         
-        private void radButtonAssemblyLanguage_CheckedChanged(object sender, EventArgs e)
+        private void radButtonAssembler_CheckedChanged(object sender, EventArgs e)
         {
             UpdateControls();
         }
@@ -614,7 +614,7 @@ namespace ImageConverter
             UpdateControls();
         }
 
-        private void radButtonTAP_CheckedChanged(object sender, EventArgs e)
+        private void radButtonTape_CheckedChanged(object sender, EventArgs e)
         {
             UpdateControls();
         }
@@ -765,7 +765,7 @@ namespace ImageConverter
             OpenOriginalImage(openFileDialog.FileName);
         }
 
-        private void fileToolStripMenuItem1_DropDownOpening(object sender, EventArgs e)
+        private void fileToolStripMenuItem_DropDownOpening(object sender, EventArgs e)
         {
             saveToolStripMenuItem.Enabled = (picOriginal.Image != null);
         }
@@ -1741,7 +1741,7 @@ namespace ImageConverter
             this.radButtonTape.TabIndex = 2;
             this.radButtonTape.Text = "Tape";
             this.radButtonTape.UseVisualStyleBackColor = true;
-            this.radButtonTape.CheckedChanged += new System.EventHandler(this.radButtonTAP_CheckedChanged);
+            this.radButtonTape.CheckedChanged += new System.EventHandler(this.radButtonTape_CheckedChanged);
             // 
             // radButtonAssembler
             // 
@@ -1753,7 +1753,7 @@ namespace ImageConverter
             this.radButtonAssembler.Text = "Assembler";
             this.radButtonAssembler.TextAlign = System.Drawing.ContentAlignment.BottomLeft;
             this.radButtonAssembler.UseVisualStyleBackColor = true;
-            this.radButtonAssembler.CheckedChanged += new System.EventHandler(this.radButtonAssemblyLanguage_CheckedChanged);
+            this.radButtonAssembler.CheckedChanged += new System.EventHandler(this.radButtonAssembler_CheckedChanged);
             // 
             // radButtonBinary
             // 
@@ -1854,7 +1854,7 @@ namespace ImageConverter
             this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
             this.fileToolStripMenuItem.Size = new System.Drawing.Size(37, 20);
             this.fileToolStripMenuItem.Text = "&File";
-            this.fileToolStripMenuItem.DropDownOpening += new System.EventHandler(this.fileToolStripMenuItem1_DropDownOpening);
+            this.fileToolStripMenuItem.DropDownOpening += new System.EventHandler(this.fileToolStripMenuItem_DropDownOpening);
             // 
             // openToolStripMenuItem
             // 

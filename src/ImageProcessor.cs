@@ -206,6 +206,7 @@ namespace ImageConverter
                 }
 
                 tmpX = 0;
+                bool tmpFindBright = false;
 
                 while (tmpX < maxPixelsWide)
                 {
@@ -231,8 +232,7 @@ namespace ImageConverter
                     // ULA over flow issue, which affects this mode.  So the data is encoded in 8 x 4 format,
                     // (larger than 8x8, allowing a full screen of data).
 
-                    bool tmpFindBright = false;
-                    if ((m_settings.numberOfColours == 15) && (m_settings.encodingSize == 1))
+                    if ((m_settings.numberOfColours == 15) && (m_settings.encodingSize == 1) && (tmpX % 8 == 0))
                     {
                         int tmpStartX = tmpX - (tmpX % 8);
                         int tmpEndX = tmpStartX + 8;

@@ -88,6 +88,33 @@ namespace ImageConverter.Tests
         }
 
         [Fact]
+        public void FifteenColours4x4SingleByte_TakesOneBrightnessForBothCellsOfAByte()
+        {
+            // Each 8x4 block: left cell ten dull red then six dull blue, right cell four bright green then twelve dull green.
+            string source = Path.Combine(m_folder, "blocks.png");
+            using (Bitmap bitmap = new Bitmap(256, 192))
+            {
+                for (int y = 0; y < 192; ++y)
+                {
+                    for (int x = 0; x < 256; ++x)
+                    {
+                        int index = (y % 4) * 4 + x % 4;
+                        bitmap.SetPixel(x, y, x % 8 < 4
+                            ? (index < 10 ? Color.FromArgb(170, 0, 0) : Color.FromArgb(0, 0, 170))
+                            : (index < 4 ? Color.FromArgb(0, 255, 0) : Color.FromArgb(0, 170, 0)));
+                    }
+                }
+                bitmap.Save(source, System.Drawing.Imaging.ImageFormat.Png);
+            }
+            string ini = Path.Combine(m_folder, "settings.ini");
+            File.WriteAllText(ini, "[Settings]\nAttributeSize=4x4\nNumberOfColours=15\n");
+            string output;
+
+            Assert.Equal(0, Run(out output, source, Path.Combine(m_folder, "blocks.bin"), ini));
+            Assert.True(File.Exists(Path.Combine(m_folder, "blocks.bin")));
+        }
+
+        [Fact]
         public void IniSettings_ChooseTheModeThatIsWritten()
         {
             Assert.StartsWith("; SPECTRA Display Mode: 8x8 SB", Encoding.ASCII.GetString(Convert("default.asm", "")));

@@ -490,6 +490,12 @@ namespace ImageConverter
 
             } // For loop
 
+            // Give the caller back the cell height of 1 that was changed to 2 from row 128 on
+            if ((m_settings.cellHeight == 2) && (m_attrColours.GetLength(0) == maxPixelsHigh))
+            {
+                m_settings.cellHeight = 1;
+            }
+
             return tmpAttributizedBmp;
         }
 
@@ -646,9 +652,11 @@ namespace ImageConverter
             int low = 195076;   // Higher than 255^2+255^2+255^2
             int lastLow = 195076;
             int lastLowIndex = 0;
+            int lastLowPosition = 0;
 
             int averageGRB = 0;
             int first = 0;
+            int firstPosition = 0;
             int last = 0;
             int count = 0;
 
@@ -692,10 +700,12 @@ namespace ImageConverter
                     {
                         lastLow = low;
                         lastLowIndex = first;
+                        lastLowPosition = firstPosition;
                     }
 
                     low = diff2;
                     first = colourIndex[index];
+                    firstPosition = index;
                 }
                 else
                 {
@@ -703,14 +713,15 @@ namespace ImageConverter
                     {
                         lastLow = diff2;
                         lastLowIndex = colourIndex[index];
+                        lastLowPosition = index;
                     }
                 }
             }
                 
-            colourCount[firstColourIndex] = colourCount[first];
+            colourCount[firstColourIndex] = colourCount[firstPosition];
             colourIndex[firstColourIndex] = first;
 
-            colourCount[secondColourIndex] = colourCount[lastLowIndex];
+            colourCount[secondColourIndex] = colourCount[lastLowPosition];
             colourIndex[secondColourIndex] = lastLowIndex;
         }
 
@@ -718,6 +729,7 @@ namespace ImageConverter
         {
             int low = 195076;   // Higher than 255^2+255^2+255^2
             int lastLowIndex = 0;
+            int lastLowPosition = 0;
 
             for (int index = secondColourIndex; index > 0; index --)
             {
@@ -728,21 +740,23 @@ namespace ImageConverter
 
                 // Compute pseudo greyscale using luminance factors for RGB
                 Color colour = GetColour(colourIndex[firstColourIndex]);
+                int firstGRB = ((587 * colour.G) + (299 * colour.R) + (114 * colour.B)) / 1000;
 
                 colour = GetColour(colourIndex[index]);
                 int tmpGRB = ((587 * colour.G) + (299 * colour.R) + (114 * colour.B)) / 1000;
 
-                int diff = tmpGRB - tmpGRB;
+                int diff = tmpGRB - firstGRB;
                 int diff2 = diff * diff;
 
                 if (diff2 < low)
                 {
                     low = diff2;
                     lastLowIndex = colourIndex[index];
+                    lastLowPosition = index;
                 }
             }
 
-            colourCount[secondColourIndex] = colourCount[lastLowIndex];
+            colourCount[secondColourIndex] = colourCount[lastLowPosition];
             colourIndex[secondColourIndex] = lastLowIndex;
         }
 
@@ -990,8 +1004,8 @@ namespace ImageConverter
             ApplyError(ref bmp, x + 1, y, actualColour, nearestColour, 8, 42);
             ApplyError(ref bmp, x + 2, y, actualColour, nearestColour, 4, 42);
 
-            ApplyError(ref bmp, x - 1, y + 1, actualColour, nearestColour, 2, 42);
-            ApplyError(ref bmp, x - 2, y + 1, actualColour, nearestColour, 4, 42);
+            ApplyError(ref bmp, x - 1, y + 1, actualColour, nearestColour, 4, 42);
+            ApplyError(ref bmp, x - 2, y + 1, actualColour, nearestColour, 2, 42);
 
             ApplyError(ref bmp, x, y + 1, actualColour, nearestColour, 8, 42);
 

@@ -76,7 +76,12 @@ namespace ImageConverter
             EnableControls(false);
             ConversionSettings settings = FetchConversionSettings();
             ImageProcessor imageProcessor = new ImageProcessor(settings, new Bitmap(picOriginal.Image));
+            Image previousImage = picProcessed.Image;
             picProcessed.Image = imageProcessor.ProcessImage();
+            if (previousImage != null)
+            {
+                previousImage.Dispose();
+            }
             m_attributeColours = imageProcessor.FetchAttributeColours();
             EnableControls(true);
 

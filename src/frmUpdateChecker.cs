@@ -131,6 +131,7 @@ namespace Utilities
             }
             catch (Exception ex)
             {
+                wc.Dispose();
                 ReturnMessage = "Failed to start download:\n" + ex.Message;
                 ReturnReason = CancelReason.Error;
                 this.DialogResult = DialogResult.Cancel;
@@ -145,6 +146,8 @@ namespace Utilities
 
         private void Wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
+
             if (e.Error != null)
             {
                 ReturnMessage = "Download failed:\n" + e.Error.Message;

@@ -114,6 +114,81 @@ namespace ImageConverter.Tests
             Assert.True(File.Exists(Path.Combine(m_folder, "blocks.bin")));
         }
 
+        /// <summary>Converts a black 256x192 picture with the given pixels drawn on it, returning the converted picture.</summary>
+        private Bitmap ConvertPicture(Action<Bitmap> draw, string settings)
+        {
+            string source = Path.Combine(m_folder, "drawn.png");
+            using (Bitmap bitmap = new Bitmap(256, 192))
+            {
+                using (Graphics graphics = Graphics.FromImage(bitmap))
+                {
+                    graphics.Clear(Color.Black);
+                }
+                draw(bitmap);
+                bitmap.Save(source, System.Drawing.Imaging.ImageFormat.Png);
+            }
+            string ini = Path.Combine(m_folder, "settings.ini");
+            File.WriteAllText(ini, "[Settings]\n" + settings);
+            string output = Path.Combine(m_folder, "drawn-out.png");
+
+            Assert.True(new ImageConverterHeadless().ProcessCmdLine(source, output, ini));
+            return new Bitmap(output);
+        }
+
+        [Fact]
+        public void Dithering_SpreadsTheErrorOneRowDownWithTheStuckiWeights()
+        {
+            // The grey of 84 turns black, and one row down two to its left gets 84 * 2 / 42 = 4 of its error:
+            // the grey of 122 there stays under 128, where the 8 colours turn it on.
+            Bitmap converted = ConvertPicture(bitmap =>
+            {
+                bitmap.SetPixel(10, 10, Color.FromArgb(84, 84, 84));
+                bitmap.SetPixel(8, 11, Color.FromArgb(122, 122, 122));
+            }, "Dithered=True\n");
+
+            Assert.Equal(Color.Black.ToArgb(), converted.GetPixel(8, 11).ToArgb());
+        }
+
+        [Fact]
+        public void TiedSecondColours_TheOneOfGreyClosestToTheFirstIsKept()
+        {
+            // Cell 0: forty white, twelve blue and twelve yellow; yellow's grey (150) is closer to white's (170).
+            Color yellow = Color.FromArgb(170, 170, 0);
+            Bitmap converted = ConvertPicture(bitmap =>
+            {
+                for (int index = 0; index < 64; ++index)
+                {
+                    bitmap.SetPixel(index % 8, index / 8, index < 40 ? Color.FromArgb(170, 170, 170) : index < 52 ? Color.FromArgb(0, 0, 170) : yellow);
+                }
+            }, "");
+
+            Assert.Equal(yellow.ToArgb(), converted.GetPixel(7, 7).ToArgb());
+
+            // With 64 colours: forty black, twelve red and twelve green; red (grey 50) is kept, not lost to black.
+            Color red = Color.FromArgb(170, 0, 0);
+            converted = ConvertPicture(bitmap =>
+            {
+                for (int index = 40; index < 64; ++index)
+                {
+                    bitmap.SetPixel(index % 8, index / 8, index < 52 ? red : Color.FromArgb(0, 170, 0));
+                }
+            }, "NumberOfColours=64\n");
+
+            Assert.Equal(red.ToArgb(), converted.GetPixel(0, 5).ToArgb());
+        }
+
+        [Fact]
+        public void ImageProcessor_LeavesTheCellHeightOfTheSettingsItIsGiven()
+        {
+            // 8x1 double byte is worked as 8x2 from row 128 on; a second conversion with the same settings is 8x1 again.
+            ConversionSettings settings = new ConversionSettings { numberOfColours = 8, encodingSize = 2, cellWidth = 8, cellHeight = 1 };
+            new ImageProcessor(settings, new Bitmap(m_source)).ProcessImage();
+            ImageProcessor second = new ImageProcessor(settings, new Bitmap(m_source));
+            second.ProcessImage();
+
+            Assert.Equal(192, second.FetchAttributeColours().GetLength(0));
+        }
+
         [Fact]
         public void IniSettings_ChooseTheModeThatIsWritten()
         {

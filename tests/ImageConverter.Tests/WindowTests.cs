@@ -111,6 +111,7 @@ namespace ImageConverter.Tests
             Check("radButtonDoubleByte");
 
             Assert.NotSame(first, Control<PictureBox>("picProcessed").Image);
+            Assert.ThrowsAny<ArgumentException>(() => first.Width);
             Assert.Equal("22528 to 32767 = 10240 bytes", AttributesStatus());
 
             System.Drawing.Image second = Control<PictureBox>("picProcessed").Image;
